@@ -197,4 +197,60 @@ namespace Seldarel.TTP
         #endregion
     }
     #endregion
+
+    #region Class_TTP
+
+    /// <summary>
+    /// The TTP configurator on its serial port
+    /// </summary>
+    public class Class_TTP
+    {
+        /// <summary>
+        /// States of the configurator's LEDs
+        /// </summary>
+        public enum LEDSTATE
+        {
+            OFF,
+            GREEN,
+            BLINK
+        }
+
+        private SerialPort mPort = new SerialPort();
+
+        /// <summary>
+        /// (field only)
+        /// </summary>
+        public bool NoRepeaters;
+
+        /// <summary>
+        /// Is raised for each message received from the TTP
+        /// </summary>
+        public event MessageReceivedEventHandler MessageReceived;
+
+        /// <summary>
+        /// Tells whether the port to the TTP is open
+        /// </summary>
+        public bool IsPortOpen
+        {
+            get { return mPort.IsOpen; }
+        }
+
+        /// <summary>
+        /// Closes the port to the TTP
+        /// </summary>
+        public void PortClose()
+        {
+            mPort.Close();
+        }
+
+        /// <summary>
+        /// Sends the three LED states to the TTP, if its port is open
+        /// </summary>
+        public void SetLED(LEDSTATE state1, LEDSTATE state2, LEDSTATE state3)
+        {
+            if (mPort.IsOpen)
+                mPort.Write(new byte[] { (byte)state1, (byte)state2, (byte)state3 }, 0, 3);
+        }
+    }
+    #endregion
 }
