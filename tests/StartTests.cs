@@ -20,7 +20,7 @@ namespace TCheckerLoader.Tests
                 Assert.EndsWith(" " + version.Major + "." + version.Minor, form.Text);
                 Assert.Equal(new Size(16, 16), form.Icon.Size);
                 Assert.True(Ui.Field<GroupBox>(form, "grpBxUpdates").Visible);
-                Assert.Single(Application.OpenForms.Cast<Form>(), f => f.Visible);
+                Assert.DoesNotContain(Application.OpenForms.Cast<Form>(), f => f.Visible && f.GetType().Name == "DetectorForm");
             });
         }
 

@@ -1,8 +1,11 @@
 using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
+using Microsoft.Win32;
 
 namespace TCheckerLoader.Tests
 {
@@ -19,55 +22,85 @@ namespace TCheckerLoader.Tests
         public static readonly string RegistryFolder =
             Path.Combine(Path.GetTempPath(), "ttploader-tests-" + Guid.NewGuid().ToString("N"));
 
+        /// <summary>
+        /// The tests' UI thread: one for the whole run, because Mono's Windows Forms posts to the
+        /// first thread that ran a form.
+        /// </summary>
+        static readonly BlockingCollection<Action> Work = new BlockingCollection<Action>();
+
         static Ui()
         {
             Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", RegistryFolder);
+            Thread thread = new Thread(() =>
+            {
+                foreach (Action action in Work.GetConsumingEnumerable())
+                    action();
+            });
+            thread.IsBackground = true;
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
         }
 
         /// <summary>
-        /// Creates and shows Form1 as Program.Main does, runs the test body on its thread, then
+        /// Creates and shows Form1 as Program.Main does, runs the test body on the UI thread, then
         /// closes the form.
         /// </summary>
         public static void Run(Action<Form1> body)
         {
             Exception error = null;
-            Thread thread = new Thread(() =>
+            using (ManualResetEvent done = new ManualResetEvent(false))
             {
-                try
+                Work.Add(() =>
                 {
-                    Form1 form = new Form1();
-                    form.Show();
-                    Application.DoEvents();
                     try
                     {
-                        body(form);
-                    }
-                    finally
-                    {
-                        if (!form.IsDisposed)
+                        Answered.Clear();
+                        Form1 form = new Form1();
+                        form.Show();
+                        Application.DoEvents();
+                        try
                         {
-                            Answer("Exit", DialogResult.Yes);
-                            form.Close();
+                            body(form);
+                        }
+                        finally
+                        {
+                            if (!form.IsDisposed)
+                            {
+                                Answer("Exit", DialogResult.Yes);
+                                form.Close();
+                            }
                         }
                     }
-                }
-                catch (Exception ex)
-                {
-                    error = ex;
-                }
-            });
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.Start();
-            thread.Join();
+                    catch (Exception ex)
+                    {
+                        error = ex;
+                    }
+                    done.Set();
+                });
+                done.WaitOne();
+            }
             if (error != null)
                 throw new Exception("on the UI thread", error);
         }
 
         /// <summary>
-        /// Answers the next message box with this caption, as the user would. A box with another
-        /// caption is aborted after a minute, so that the test fails instead of hanging.
+        /// Captions of the dialogs answered since the form came up.
+        /// </summary>
+        public static readonly List<string> Answered = new List<string>();
+
+        /// <summary>
+        /// Answers the next message box with this caption, as the user would.
         /// </summary>
         public static void Answer(string caption, DialogResult result)
+        {
+            When(caption, box => box.DialogResult = result);
+        }
+
+        /// <summary>
+        /// Acts on the next modal dialog with this caption, as the user would. A dialog with
+        /// another caption is aborted after a minute, so that the test fails instead of hanging.
+        /// </summary>
+        public static void When(string caption, Action<Form> act)
         {
             DateTime end = DateTime.Now.AddMinutes(1);
             System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
@@ -76,15 +109,30 @@ namespace TCheckerLoader.Tests
             {
                 foreach (Form box in Application.OpenForms)
                 {
-                    if (box.Modal && (box.Text == caption || DateTime.Now > end))
+                    if (box.Modal && box.Text == caption)
                     {
                         timer.Dispose();
-                        box.DialogResult = box.Text == caption ? result : DialogResult.Abort;
+                        Answered.Add(caption);
+                        act(box);
+                        return;
+                    }
+                    if (box.Modal && DateTime.Now > end)
+                    {
+                        timer.Dispose();
+                        box.DialogResult = DialogResult.Abort;
                         return;
                     }
                 }
             };
             timer.Start();
+        }
+
+        /// <summary>
+        /// Takes every device out of usbser's list in the registry.
+        /// </summary>
+        public static void Unplug()
+        {
+            Registry.LocalMachine.DeleteSubKeyTree(@"SYSTEM\CurrentControlSet", false);
         }
 
         /// <summary>
@@ -108,8 +156,10 @@ namespace TCheckerLoader.Tests
         /// </summary>
         public static T Field<T>(object owner, string name)
         {
-            return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic)
-                .GetValue(owner);
+            Type type = owner.GetType();
+            while (type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic) == null)
+                type = type.BaseType;
+            return (T)type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
         }
     }
 }
