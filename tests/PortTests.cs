@@ -1,0 +1,117 @@
+using System;
+using System.Reflection;
+using System.Runtime.InteropServices;
+using System.Windows.Forms;
+using Microsoft.Win32;
+using Xunit;
+
+namespace TCheckerLoader.Tests
+{
+    /// <summary>
+    /// The configurator's port at start and on plug and unplug: the test writes the registry as
+    /// usbser would and plays Windows' part by handing DetectorForm its messages.
+    /// </summary>
+    public class PortTests
+    {
+        const int WM_DEVICECHANGE = 0x0219;
+        const int WM_POWERBROADCAST = 0x0218;
+        const int DBT_DEVICEARRIVAL = 0x8000;
+        const int DBT_DEVICEQUERYREMOVE = 0x8001;
+        const int DBT_DEVICEREMOVECOMPLETE = 0x8004;
+        const int DBT_DEVTYP_VOLUME = 2;
+        const int DBT_DEVTYP_DEVICEINTERFACE = 5;
+
+        public PortTests()
+        {
+            Ui.Unplug();
+        }
+
+        /// <summary>
+        /// Lists the ports as usbser's, as Windows does when the devices are plugged in.
+        /// </summary>
+        static void List(params string[] ports)
+        {
+            Ui.Unplug();
+            using (RegistryKey usbser = Registry.LocalMachine.CreateSubKey(@"SYSTEM\CurrentControlSet\services\usbser\Enum"))
+            {
+                for (int i = 0; i < ports.Length; i++)
+                {
+                    string device = @"USB\VID_0000&PID_0000\" + i;
+                    using (RegistryKey parameters = Registry.LocalMachine.CreateSubKey(
+                        @"SYSTEM\CurrentControlSet\Enum\" + device + @"\Device Parameters"))
+                        parameters.SetValue("PortName", ports[i]);
+                    usbser.SetValue(i.ToString(), device);
+                }
+                usbser.SetValue("Count", ports.Length);
+            }
+        }
+
+        /// <summary>
+        /// Hands the program's DetectorForm a message as Windows sends it, with lParam pointing at a
+        /// notice header of the given device type.
+        /// </summary>
+        static void Send(Form1 form, int msg, int wParam, int deviceType)
+        {
+            object detector = Ui.Field<object>(Ui.Field<object>(form, "_ttpStatus"), "usbDetector");
+            Control detectorForm = Control.FromHandle(Ui.Field<IntPtr>(detector, "mRecipientHandle"));
+            IntPtr header = Marshal.AllocHGlobal(12);
+            try
+            {
+                Marshal.WriteInt32(header, 0, 12);
+                Marshal.WriteInt32(header, 4, deviceType);
+                object[] args = { Message.Create(detectorForm.Handle, msg, (IntPtr)wParam, header) };
+                detectorForm.GetType().GetMethod("WndProc", BindingFlags.Instance | BindingFlags.NonPublic)
+                    .Invoke(detectorForm, args);
+            }
+            finally
+            {
+                Marshal.FreeHGlobal(header);
+            }
+        }
+
+        static string Status(Form1 form)
+        {
+            return Ui.Field<StatusStrip>(form, "statusStrip1").Items[0].Text;
+        }
+
+        [Fact]
+        public void AtStartTheLastListedPortIsShownAndNoneLeavesTheStatusEmpty()
+        {
+            List("/dev/ttyACM0", "/dev/ttyACM1");
+            Ui.Run(form => Assert.Equal("TTP Port: /dev/ttyACM1", Status(form)));
+
+            List();
+            Ui.Run(form => Assert.Equal("", Status(form)));
+        }
+
+        [Fact]
+        public void ArrivalShowsTheNewPortAndRemovalShowsNotFound()
+        {
+            Ui.Run(form =>
+            {
+                List("/dev/ttyACM0");
+                Send(form, WM_DEVICECHANGE, DBT_DEVICEARRIVAL, DBT_DEVTYP_DEVICEINTERFACE);
+                Assert.Equal("TTP Port: /dev/ttyACM0", Status(form));
+
+                Send(form, WM_DEVICECHANGE, DBT_DEVICEQUERYREMOVE, DBT_DEVTYP_DEVICEINTERFACE);
+                List();
+                Send(form, WM_DEVICECHANGE, DBT_DEVICEREMOVECOMPLETE, DBT_DEVTYP_DEVICEINTERFACE);
+                Assert.Equal("TTP Not found", Status(form));
+
+                Send(form, WM_POWERBROADCAST, 4, 0);
+                Send(form, WM_POWERBROADCAST, 7, 0);
+            });
+        }
+
+        [Fact]
+        public void NoticeOfAnotherDeviceTypeChangesNothing()
+        {
+            Ui.Run(form =>
+            {
+                List("/dev/ttyACM0");
+                Send(form, WM_DEVICECHANGE, DBT_DEVICEARRIVAL, DBT_DEVTYP_VOLUME);
+                Assert.Equal("", Status(form));
+            });
+        }
+    }
+}
