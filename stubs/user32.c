@@ -2,11 +2,10 @@
 #include <stdint.h>
 #include <stdlib.h>
 
-/* A registration: the window that is to receive device notices, and the flags it was made with. */
+/* A registration: the window that is to receive device notices. */
 struct registration
 {
     void *recipient;
-    uint32_t flags;
 };
 
 void *RegisterDeviceNotification(void *hRecipient, void *notificationFilter, uint32_t flags)
@@ -19,7 +18,6 @@ void *RegisterDeviceNotification(void *hRecipient, void *notificationFilter, uin
     if (r == NULL)
         return NULL;
     r->recipient = hRecipient;
-    r->flags = flags;
     return r;
 }
 

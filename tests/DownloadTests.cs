@@ -68,7 +68,7 @@ namespace TCheckerLoader.Tests
             Ui.Field<Button>(form, "button_Download").PerformClick();
             BackgroundWorker upload = Ui.Field<BackgroundWorker>(form, "backgroundWorker_upload");
             Assert.True(Ui.WaitUntil(() => !upload.IsBusy, 60));
-            return Ui.Field<StatusStrip>(form, "statusStrip1").Items[0].Text;
+            return Ui.Status(form);
         }
 
         [Fact]
@@ -78,7 +78,7 @@ namespace TCheckerLoader.Tests
             string hex = HexFile("; comment\r\n" + Records[0] + "\r\n\r\n" + Records[1] + "\r\n" + Records[2] + "\r\n");
             Ui.Run(form =>
             {
-                Assert.Equal("TTP Port: " + port, Ui.Field<StatusStrip>(form, "statusStrip1").Items[0].Text);
+                Assert.Equal("TTP Port: " + port, Ui.Status(form));
                 Ui.Answer("Update Completed", DialogResult.OK);
                 Assert.Equal("Update Completed.", Download(form, hex));
                 Assert.Contains("Update Completed", Ui.Answered);

@@ -69,19 +69,14 @@ namespace TCheckerLoader.Tests
             }
         }
 
-        static string Status(Form1 form)
-        {
-            return Ui.Field<StatusStrip>(form, "statusStrip1").Items[0].Text;
-        }
-
         [Fact]
         public void AtStartTheLastListedPortIsShownAndNoneLeavesTheStatusEmpty()
         {
             List("/dev/ttyACM0", "/dev/ttyACM1");
-            Ui.Run(form => Assert.Equal("TTP Port: /dev/ttyACM1", Status(form)));
+            Ui.Run(form => Assert.Equal("TTP Port: /dev/ttyACM1", Ui.Status(form)));
 
             List();
-            Ui.Run(form => Assert.Equal("", Status(form)));
+            Ui.Run(form => Assert.Equal("", Ui.Status(form)));
         }
 
         [Fact]
@@ -91,12 +86,12 @@ namespace TCheckerLoader.Tests
             {
                 List("/dev/ttyACM0");
                 Send(form, WM_DEVICECHANGE, DBT_DEVICEARRIVAL, DBT_DEVTYP_DEVICEINTERFACE);
-                Assert.Equal("TTP Port: /dev/ttyACM0", Status(form));
+                Assert.Equal("TTP Port: /dev/ttyACM0", Ui.Status(form));
 
                 Send(form, WM_DEVICECHANGE, DBT_DEVICEQUERYREMOVE, DBT_DEVTYP_DEVICEINTERFACE);
                 List();
                 Send(form, WM_DEVICECHANGE, DBT_DEVICEREMOVECOMPLETE, DBT_DEVTYP_DEVICEINTERFACE);
-                Assert.Equal("TTP Not found", Status(form));
+                Assert.Equal("TTP Not found", Ui.Status(form));
 
                 Send(form, WM_POWERBROADCAST, 4, 0);
                 Send(form, WM_POWERBROADCAST, 7, 0);
@@ -110,7 +105,7 @@ namespace TCheckerLoader.Tests
             {
                 List("/dev/ttyACM0");
                 Send(form, WM_DEVICECHANGE, DBT_DEVICEARRIVAL, DBT_DEVTYP_VOLUME);
-                Assert.Equal("", Status(form));
+                Assert.Equal("", Ui.Status(form));
             });
         }
     }

@@ -152,6 +152,14 @@ namespace TCheckerLoader.Tests
         }
 
         /// <summary>
+        /// The text of Form1's status strip, where the port and the upload's outcome are shown.
+        /// </summary>
+        public static string Status(Form1 form)
+        {
+            return Field<ToolStripStatusLabel>(form, "toolStripStatusLblTTPStatus").Text;
+        }
+
+        /// <summary>
         /// Reads a private field, such as one of Form1's controls.
         /// </summary>
         public static T Field<T>(object owner, string name)
