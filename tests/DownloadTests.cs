@@ -88,6 +88,20 @@ namespace TCheckerLoader.Tests
         }
 
         [Fact]
+        public void FileWithLineFeedsAloneIsTakenToo()
+        {
+            PlugConfigurator();
+            string hex = HexFile(string.Join("\n", Records) + "\n");
+            Ui.Run(form =>
+            {
+                Ui.Answer("Update Completed", DialogResult.OK);
+                Assert.Equal("Update Completed.", Download(form, hex));
+            });
+            Assert.True(configurator.WaitForExit(10000));
+            Assert.Equal(Records, File.ReadAllLines(Path.Combine(folder, "flash.hex")));
+        }
+
+        [Fact]
         public void UnansweredRecordFailsAndEnablesTheControlsAgain()
         {
             PlugConfigurator();

@@ -47,12 +47,12 @@ namespace TCheckerLoader.Tests
         }
 
         /// <summary>
-        /// Hands the program's DetectorForm a message as Windows sends it, with lParam pointing at a
-        /// notice header of the given device type.
+        /// Hands a TTP_Listener's DetectorForm a message as Windows sends it, with lParam pointing
+        /// at a notice header of the given device type.
         /// </summary>
-        static void Send(Form1 form, int msg, int wParam, int deviceType)
+        static void Send(object listener, int msg, int wParam, int deviceType)
         {
-            object detector = Ui.Field<object>(Ui.Field<object>(form, "_ttpStatus"), "usbDetector");
+            object detector = Ui.Field<object>(listener, "usbDetector");
             Control detectorForm = Control.FromHandle(Ui.Field<IntPtr>(detector, "mRecipientHandle"));
             IntPtr header = Marshal.AllocHGlobal(12);
             try
@@ -75,6 +75,11 @@ namespace TCheckerLoader.Tests
             List("/dev/ttyACM0", "/dev/ttyACM1");
             Ui.Run(form => Assert.Equal("TTP Port: /dev/ttyACM1", Ui.Status(form)));
 
+            // An entry whose device is gone is skipped, and the others are still read.
+            List("/dev/ttyACM0", "/dev/ttyACM1");
+            Registry.LocalMachine.DeleteSubKeyTree(@"SYSTEM\CurrentControlSet\Enum\USB\VID_0000&PID_0000\1");
+            Ui.Run(form => Assert.Equal("TTP Port: /dev/ttyACM0", Ui.Status(form)));
+
             List();
             Ui.Run(form => Assert.Equal("", Ui.Status(form)));
         }
@@ -84,17 +89,22 @@ namespace TCheckerLoader.Tests
         {
             Ui.Run(form =>
             {
+                object listener = Ui.Field<object>(form, "_ttpStatus");
                 List("/dev/ttyACM0");
-                Send(form, WM_DEVICECHANGE, DBT_DEVICEARRIVAL, DBT_DEVTYP_DEVICEINTERFACE);
+                Send(listener, WM_DEVICECHANGE, DBT_DEVICEARRIVAL, DBT_DEVTYP_DEVICEINTERFACE);
                 Assert.Equal("TTP Port: /dev/ttyACM0", Ui.Status(form));
 
-                Send(form, WM_DEVICECHANGE, DBT_DEVICEQUERYREMOVE, DBT_DEVTYP_DEVICEINTERFACE);
+                Send(listener, WM_DEVICECHANGE, DBT_DEVICEQUERYREMOVE, DBT_DEVTYP_DEVICEINTERFACE);
                 List();
-                Send(form, WM_DEVICECHANGE, DBT_DEVICEREMOVECOMPLETE, DBT_DEVTYP_DEVICEINTERFACE);
+                Send(listener, WM_DEVICECHANGE, DBT_DEVICEREMOVECOMPLETE, DBT_DEVTYP_DEVICEINTERFACE);
                 Assert.Equal("TTP Not found", Ui.Status(form));
 
-                Send(form, WM_POWERBROADCAST, 4, 0);
-                Send(form, WM_POWERBROADCAST, 7, 0);
+                Send(listener, WM_POWERBROADCAST, 4, 0);
+                Send(listener, WM_POWERBROADCAST, 7, 0);
+
+                // A listener made without handlers attaches none to power messages.
+                object bare = Activator.CreateInstance(listener.GetType(), true);
+                Send(bare, WM_POWERBROADCAST, 4, 0);
             });
         }
 
@@ -104,7 +114,7 @@ namespace TCheckerLoader.Tests
             Ui.Run(form =>
             {
                 List("/dev/ttyACM0");
-                Send(form, WM_DEVICECHANGE, DBT_DEVICEARRIVAL, DBT_DEVTYP_VOLUME);
+                Send(Ui.Field<object>(form, "_ttpStatus"), WM_DEVICECHANGE, DBT_DEVICEARRIVAL, DBT_DEVTYP_VOLUME);
                 Assert.Equal("", Ui.Status(form));
             });
         }

@@ -238,8 +238,7 @@ namespace TCheckerLoader
         /// </summary>
         private void ttpDownload()
         {
-            // Runs on the upload worker thread; controls are changed only through Invoke, apart
-            // from the progress bar and status text.
+            // Runs on the upload worker thread; controls are read and changed only through Invoke.
             StreamReader SR = null;
             SerialPort HexSerPort = null;
 
@@ -271,14 +270,15 @@ namespace TCheckerLoader
                     HexSerPort.Open();
 
                     long ReadySize = 0;
-                    System.IO.FileInfo fi = new System.IO.FileInfo(textBox_Firmwaredatei.Text);
+                    // The file box is read on the UI thread, as this runs on the worker thread.
+                    string fileName = (string)Invoke((Func<string>)(() => textBox_Firmwaredatei.Text));
+                    System.IO.FileInfo fi = new System.IO.FileInfo(fileName);
 
-                    SR = new StreamReader(textBox_Firmwaredatei.Text);
+                    SR = new StreamReader(fileName);
 
 
-                    // Set straight from the worker thread, outside Invoke, unlike the later
-                    // progress updates.
-                    progressBar.Value = 0;
+                    // Set through Invoke, like the later progress updates.
+                    Invoke((MethodInvoker)(() => progressBar.Value = 0));
 
                     ///Read Hex File to end of file
                     while (SR.EndOfStream == false)
@@ -324,7 +324,8 @@ namespace TCheckerLoader
 
                         // Adds two for the line ending in the file (CR LF), so the sum tracks
                         // bytes read. A 43-character line adds 45; in a 4500-byte file that is 1%.
-                        ReadySize += (inputLine.Length + 2);
+                        // With LF alone the sum would pass the file's length, so it stops there.
+                        ReadySize = Math.Min(ReadySize + inputLine.Length + 2, fi.Length);
 
                         if (m == null)
                         {
@@ -374,7 +375,7 @@ namespace TCheckerLoader
                 if (HexSerPort != null)
                     HexSerPort.Close();
 
-                toolStripStatusLblTTPStatus.Text = "Update Failed.";
+                Invoke((MethodInvoker)(() => toolStripStatusLblTTPStatus.Text = "Update Failed."));
 
                 // The message box is shown by ProgressChanged on the UI thread.
                 backgroundWorker_upload.ReportProgress(0, (object)states.MessageUnplugAndPlugFail);
@@ -407,7 +408,7 @@ namespace TCheckerLoader
             {
             }
 
-            toolStripStatusLblTTPStatus.Text = "Update Completed.";
+            Invoke((MethodInvoker)(() => toolStripStatusLblTTPStatus.Text = "Update Completed."));
 
             backgroundWorker_upload.ReportProgress(0, (object)states.MessageUnplugAndPlug);
         }

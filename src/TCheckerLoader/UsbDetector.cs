@@ -5,8 +5,7 @@
  * the registration handle for Dispose to release. WndProc is not called by anything here: the
  * recipient window's message procedure has to pass each message in, and only then do
  * DeviceArrived, QueryRemove, DeviceRemoved and PowerMessage fire, synchronously on that window's
- * thread. WndProc calls each backing delegate directly, so a handler has to be attached to every
- * event whose message can arrive.
+ * thread. An event with no handler attached raises nothing.
  */
 using System;
 using System.Windows.Forms;
@@ -216,6 +215,10 @@ namespace TCheckerLoader
                                     mRecipientHandle,
                                     buffer2,
                                     DEVICE_NOTIFY_ALL_INTERFACE_CLASSES);
+
+            // Windows keeps its own copy of the filter, so both blocks are freed here.
+            Marshal.FreeHGlobal(buffer);
+            Marshal.FreeHGlobal(buffer2);
         }
 
         /// <summary>
@@ -253,8 +256,8 @@ namespace TCheckerLoader
                             if (lHdr == DBT_DEVTYP_DEVICEINTERFACE)
                             {
                                 e = new UsbDetectorEventArgs(m.Msg,
-                                    (int)m.WParam.ToInt32(), (int)m.LParam.ToInt32());
-                                DeviceArrivedEvent(this, e);
+                                    (int)m.WParam.ToInt32(), (int)m.LParam.ToInt64());
+                                DeviceArrivedEvent?.Invoke(this, e);
                             }
                             break;
                         case DBT_DEVICEQUERYREMOVE:
@@ -262,8 +265,8 @@ namespace TCheckerLoader
                             if (lHdr == DBT_DEVTYP_DEVICEINTERFACE)
                             {
                                 e = new UsbDetectorEventArgs(m.Msg,
-                                    (int)m.WParam.ToInt32(), (int)m.LParam.ToInt32());
-                                QueryRemoveEvent(this, e);
+                                    (int)m.WParam.ToInt32(), (int)m.LParam.ToInt64());
+                                QueryRemoveEvent?.Invoke(this, e);
                             }
                             break;
                         case DBT_DEVICEREMOVECOMPLETE:
@@ -271,8 +274,8 @@ namespace TCheckerLoader
                             if (lHdr == DBT_DEVTYP_DEVICEINTERFACE)
                             {
                                 e = new UsbDetectorEventArgs(m.Msg,
-                                    (int)m.WParam.ToInt32(), (int)m.LParam.ToInt32());
-                                DeviceRemovedEvent(this, e);
+                                    (int)m.WParam.ToInt32(), (int)m.LParam.ToInt64());
+                                DeviceRemovedEvent?.Invoke(this, e);
                             }
                             break;
                     }
@@ -286,7 +289,7 @@ namespace TCheckerLoader
                         // スリープ前の処理
                         e = new UsbDetectorEventArgs(m.Msg,
                             (int)m.WParam.ToInt32(), 1);
-                        PowerMessageEvent(this, e);
+                        PowerMessageEvent?.Invoke(this, e);
                     }
 
                     // A resume reported only as PBT_APMRESUMEAUTOMATIC raises nothing; only
@@ -296,7 +299,7 @@ namespace TCheckerLoader
                         // スリープ復帰後の処理
                         e = new UsbDetectorEventArgs(m.Msg,
                             (int)m.WParam.ToInt32(), 0);
-                        PowerMessageEvent(this, e);
+                        PowerMessageEvent?.Invoke(this, e);
                     }
                     break;
             }

@@ -226,9 +226,10 @@ namespace Seldarel.TTP
                     string strDevice = (string)services.GetValue(i.ToString());
                     string deviceParam = @"SYSTEM\CurrentControlSet\Enum\" + strDevice + @"\Device Parameters";
                     Microsoft.Win32.RegistryKey device1 = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(deviceParam);
-                    // A missing device key or PortName throws, and the whole list is dropped, not
-                    // just that entry.
-                    object portName = device1.GetValue("PortName");
+                    // A missing device key or PortName skips that entry alone.
+                    object portName = device1?.GetValue("PortName");
+                    if (portName == null)
+                        continue;
                     string portStr = portName.ToString();
                     ttpList.Add(portStr);
                 }
