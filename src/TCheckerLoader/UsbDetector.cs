@@ -117,13 +117,13 @@ namespace TCheckerLoader
         /// Under WM_POWERBROADCAST, WndProc acts only on PBT_APMSUSPEND and PBT_APMRESUMESUSPEND;
         /// any other wParam raises nothing.
         /// </summary>
-        public const int WM_POWERBROADCAST = unchecked((int)0x0218);
-        public const int PBT_APMSUSPEND = unchecked((int)0x0004);
-        public const int PBT_APMSTANDBY = unchecked((int)0x0005);
-        public const int PBT_APMRESUMEAUTOMATIC = unchecked((int)0x0012);
-        public const int PBT_APMRESUMECRITICAL = unchecked((int)0x0006);
-        public const int PBT_APMRESUMESUSPEND = unchecked((int)0x0007);
-        public const int PBT_APMRESUMESTANDBY = unchecked((int)0x0008);
+        public const int WM_POWERBROADCAST = 0x0218;
+        public const int PBT_APMSUSPEND = 0x0004;
+        public const int PBT_APMSTANDBY = 0x0005;
+        public const int PBT_APMRESUMEAUTOMATIC = 0x0012;
+        public const int PBT_APMRESUMECRITICAL = 0x0006;
+        public const int PBT_APMRESUMESUSPEND = 0x0007;
+        public const int PBT_APMRESUMESTANDBY = 0x0008;
 
         private UsbDetectorEventHandler PowerMessageEvent;
         public event UsbDetectorEventHandler PowerMessage
@@ -195,7 +195,7 @@ namespace TCheckerLoader
             dbi.dbch_devicetype = DBT_DEVTYP_DEVICEINTERFACE;
             dbi.dbch_reserved = 0;
             dbi.dbch_nameoffset = 0;
-            dbi.dbch_hdevnotify = (IntPtr)0;
+            dbi.dbch_hdevnotify = IntPtr.Zero;
 
             // dbch_size must hold the byte length of the block passed, so it is set from
             // Marshal.SizeOf before the copy; setting it afterwards would leave 0 in the copied
@@ -203,22 +203,18 @@ namespace TCheckerLoader
             int size = Marshal.SizeOf(dbi);
             dbi.dbch_size = size;
 
+            // buffer is the block handed to Windows as the notification filter.
             IntPtr buffer = Marshal.AllocHGlobal(size);
             Marshal.StructureToPtr(dbi, buffer, true);
-
-            // buffer2 is the block handed to Windows as the notification filter.
-            IntPtr buffer2 = Marshal.AllocHGlobal(size);
-            Marshal.StructureToPtr(dbi, buffer2, true);
 
             // デバイス登録実行
             mDeviceNotifyHandle = Native.RegisterDeviceNotification(
                                     mRecipientHandle,
-                                    buffer2,
+                                    buffer,
                                     DEVICE_NOTIFY_ALL_INTERFACE_CLASSES);
 
-            // Windows keeps its own copy of the filter, so both blocks are freed here.
+            // Windows keeps its own copy of the filter, so the block is freed here.
             Marshal.FreeHGlobal(buffer);
-            Marshal.FreeHGlobal(buffer2);
         }
 
         /// <summary>
@@ -256,7 +252,7 @@ namespace TCheckerLoader
                             if (lHdr == DBT_DEVTYP_DEVICEINTERFACE)
                             {
                                 e = new UsbDetectorEventArgs(m.Msg,
-                                    (int)m.WParam.ToInt32(), (int)m.LParam.ToInt64());
+                                    m.WParam.ToInt32(), (int)m.LParam.ToInt64());
                                 DeviceArrivedEvent?.Invoke(this, e);
                             }
                             break;
@@ -265,7 +261,7 @@ namespace TCheckerLoader
                             if (lHdr == DBT_DEVTYP_DEVICEINTERFACE)
                             {
                                 e = new UsbDetectorEventArgs(m.Msg,
-                                    (int)m.WParam.ToInt32(), (int)m.LParam.ToInt64());
+                                    m.WParam.ToInt32(), (int)m.LParam.ToInt64());
                                 QueryRemoveEvent?.Invoke(this, e);
                             }
                             break;
@@ -274,7 +270,7 @@ namespace TCheckerLoader
                             if (lHdr == DBT_DEVTYP_DEVICEINTERFACE)
                             {
                                 e = new UsbDetectorEventArgs(m.Msg,
-                                    (int)m.WParam.ToInt32(), (int)m.LParam.ToInt64());
+                                    m.WParam.ToInt32(), (int)m.LParam.ToInt64());
                                 DeviceRemovedEvent?.Invoke(this, e);
                             }
                             break;
@@ -284,21 +280,21 @@ namespace TCheckerLoader
                 case WM_POWERBROADCAST:
                     // A suspend notice sets LParam to 1 and a resume-from-suspend notice sets it
                     // to 0, so one PowerMessage handler can tell them apart.
-                    if ((IntPtr)m.WParam == (IntPtr)PBT_APMSUSPEND)
+                    if (m.WParam == (IntPtr)PBT_APMSUSPEND)
                     {
                         // スリープ前の処理
                         e = new UsbDetectorEventArgs(m.Msg,
-                            (int)m.WParam.ToInt32(), 1);
+                            m.WParam.ToInt32(), 1);
                         PowerMessageEvent?.Invoke(this, e);
                     }
 
                     // A resume reported only as PBT_APMRESUMEAUTOMATIC raises nothing; only
                     // PBT_APMRESUMESUSPEND raises the resume event.
-                    if ((IntPtr)m.WParam == (IntPtr)PBT_APMRESUMESUSPEND)
+                    if (m.WParam == (IntPtr)PBT_APMRESUMESUSPEND)
                     {
                         // スリープ復帰後の処理
                         e = new UsbDetectorEventArgs(m.Msg,
-                            (int)m.WParam.ToInt32(), 0);
+                            m.WParam.ToInt32(), 0);
                         PowerMessageEvent?.Invoke(this, e);
                     }
                     break;
