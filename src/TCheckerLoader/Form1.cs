@@ -79,8 +79,6 @@ namespace TCheckerLoader
             InitializeComponent();
 
             System.Reflection.Assembly assembly = System.Reflection.Assembly.GetExecutingAssembly();
-            System.Diagnostics.FileVersionInfo myFileVersionInfo =
-                System.Diagnostics.FileVersionInfo.GetVersionInfo(assembly.Location);
             Version version = assembly.GetName().Version;
 
             // Appends major.minor of the assembly version to the title, such as "TTPLoader 1.4".
@@ -378,7 +376,7 @@ namespace TCheckerLoader
                 Invoke((MethodInvoker)(() => toolStripStatusLblTTPStatus.Text = "Update Failed."));
 
                 // The message box is shown by ProgressChanged on the UI thread.
-                backgroundWorker_upload.ReportProgress(0, (object)states.MessageUnplugAndPlugFail);
+                backgroundWorker_upload.ReportProgress(0, states.MessageUnplugAndPlugFail);
 
                 return;
             }
@@ -410,7 +408,7 @@ namespace TCheckerLoader
 
             Invoke((MethodInvoker)(() => toolStripStatusLblTTPStatus.Text = "Update Completed."));
 
-            backgroundWorker_upload.ReportProgress(0, (object)states.MessageUnplugAndPlug);
+            backgroundWorker_upload.ReportProgress(0, states.MessageUnplugAndPlug);
         }
 
         private void button_openFile_Click(object sender, EventArgs e)
