@@ -64,7 +64,7 @@ namespace Seldarel.TTP
 
             // Initial:
             // TTP-Liste neu aufbauen
-            fillTTUMap();
+            fillTTPMap();
 
             // neue TTPs retournieren
             try
@@ -103,7 +103,7 @@ namespace Seldarel.TTP
 
             // Initial:
             // TTP-Liste neu aufbauen
-            fillTTUMap();
+            fillTTPMap();
         }
         #endregion
 
@@ -127,7 +127,7 @@ namespace Seldarel.TTP
             List<string> oldMap = new List<string>(TTPList);
 
             // TTP-Liste neu aufbauen
-            fillTTUMap();
+            fillTTPMap();
 
             // Prüfen ob Verbindung wegfällt
             foreach (string portName in oldMap)
@@ -151,7 +151,7 @@ namespace Seldarel.TTP
                 List<string> oldMap = new List<string>(TTPList);
 
                 // TTP-Liste neu aufbauen
-                fillTTUMap();
+                fillTTPMap();
 
                 // Prüfen ob neue Verbindung hinzugekommen ist
                 foreach (string portName in TTPList)
@@ -181,8 +181,8 @@ namespace Seldarel.TTP
         }
         #endregion
 
-        #region fillTTUMap
-        private void fillTTUMap()
+        #region fillTTPMap
+        private void fillTTPMap()
         {
             // The new object is created and then discarded; any effect depends on what the
             // Class_TTP constructor does.
@@ -225,13 +225,12 @@ namespace Seldarel.TTP
                 {
                     string strDevice = (string)services.GetValue(i.ToString());
                     string deviceParam = @"SYSTEM\CurrentControlSet\Enum\" + strDevice + @"\Device Parameters";
-                    Microsoft.Win32.RegistryKey device1 = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(deviceParam);
+                    Microsoft.Win32.RegistryKey deviceKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(deviceParam);
                     // A missing device key or PortName skips that entry alone.
-                    object portName = device1?.GetValue("PortName");
+                    object portName = deviceKey?.GetValue("PortName");
                     if (portName == null)
                         continue;
-                    string portStr = portName.ToString();
-                    ttpList.Add(portStr);
+                    ttpList.Add(portName.ToString());
                 }
                 return ttpList.ToArray();
             }
